@@ -15,7 +15,8 @@ using MD_CD_PST_Rename.Properties;
 using MD_CD_PST_Rename.Resources.Strings;
 using MD_CD_PST_Rename.Services;
 using MD_CD_PST_Rename.Views;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Resolution;
 using Prism.Commands;
 
 namespace MD_CD_PST_Rename.ViewModels
@@ -403,7 +404,7 @@ namespace MD_CD_PST_Rename.ViewModels
             if (Settings.Default.FolderHistory?.Count > 0)
             {
                 this.folderHistory.UnionWith(Settings.Default.FolderHistory.Cast<string>().ToArray());
-                this.RaisePropertyChanged(nameof(this.folderHistory));
+                this.RaisePropertyChanged(nameof(this.FolderHistory));
             }
 
             // Get the last folder that was used
@@ -411,7 +412,7 @@ namespace MD_CD_PST_Rename.ViewModels
             {
                 this.selectedFolderName = Settings.Default.LastFolder;
                 this.LoadMachineDefinitionFileComboBox(string.Empty);
-                this.RaisePropertyChanged(nameof(this.selectedFolderName));
+                this.RaisePropertyChanged(nameof(this.SelectedFolderName));
             }
 
             // Load the last machine definition file last used
@@ -420,7 +421,7 @@ namespace MD_CD_PST_Rename.ViewModels
                 // If no filter matches the extension, FirstOrDefault yields the default
                 // MachineType.
                 this.selectedMachineType =
-                    TypeToFilterMap.FirstOrDefault(p => p.Value.Contains(Path.GetExtension(Settings.Default.LastFile)))
+                    TypeToFilterMap.FirstOrDefault(p => p.Value.IndexOf(Path.GetExtension(Settings.Default.LastFile), StringComparison.OrdinalIgnoreCase) >= 0)
                         .Key;
                 this.SelectedFileName = Settings.Default.LastFile;
                 this.RectifyButtonsToMachineType(this.selectedMachineType);
