@@ -291,7 +291,7 @@ namespace MD_CD_PST_Rename.ViewModels
         public bool ApplyEnabled
         {
             get { return this.applyEnabled; }
-            set { this.SetProperty(ref this.applyEnabled, value); }
+            set { this.changesPending = value; this.SetProperty(ref this.applyEnabled, value); }
         }
 
         public bool OkEnabled
