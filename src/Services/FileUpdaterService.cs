@@ -100,7 +100,7 @@ namespace MD_CD_PST_Rename.Services
         /// </summary>
         public bool RevertAllFiles(string zipBackupFileName)
         {
-            bool deleted = this.createdFiles.All(this.DeleteFile);
+            bool deleted = this.createdFiles.Count(file => !this.DeleteFile(file)) == 0;
             return this.zippingService.UnZipFiles(zipBackupFileName) && deleted;
         }
 
