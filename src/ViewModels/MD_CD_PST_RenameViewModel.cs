@@ -407,6 +407,17 @@ namespace MD_CD_PST_Rename.ViewModels
                 this.RaisePropertyChanged(nameof(this.FolderHistory));
             }
 
+            // The last file's type sets the file filter before the last folder is listed.
+            if (!string.IsNullOrEmpty(Settings.Default.LastFile))
+            {
+                // If no filter matches the extension, FirstOrDefault yields the default
+                // MachineType.
+                this.selectedMachineType =
+                    TypeToFilterMap.FirstOrDefault(p => p.Value.IndexOf(Path.GetExtension(Settings.Default.LastFile), StringComparison.OrdinalIgnoreCase) >= 0)
+                        .Key;
+                this.SetFileFilter(TypeToFilterMap[this.selectedMachineType]);
+            }
+
             // Get the last folder that was used
             if (!string.IsNullOrEmpty(Settings.Default.LastFolder))
             {
@@ -418,11 +429,6 @@ namespace MD_CD_PST_Rename.ViewModels
             // Load the last machine definition file last used
             if (!string.IsNullOrEmpty(Settings.Default.LastFile))
             {
-                // If no filter matches the extension, FirstOrDefault yields the default
-                // MachineType.
-                this.selectedMachineType =
-                    TypeToFilterMap.FirstOrDefault(p => p.Value.IndexOf(Path.GetExtension(Settings.Default.LastFile), StringComparison.OrdinalIgnoreCase) >= 0)
-                        .Key;
                 this.SelectedFileName = Settings.Default.LastFile;
                 this.RectifyButtonsToMachineType(this.selectedMachineType);
             }
@@ -453,9 +459,11 @@ namespace MD_CD_PST_Rename.ViewModels
         /// </summary>
         private void LoadMachineDefinitionFileComboBox(string fileName)
         {
-            if (!Directory.Exists(this.selectedFolderName))
+            // The setter lists DefaultFolder itself, so only a missing DefaultFolder goes on.
+            if (!Directory.Exists(this.selectedFolderName) && this.selectedFolderName != DefaultFolder)
             {
                 SelectedFolderName = DefaultFolder;
+                return;
             }
 
             // This forces the list to be cleared (allowing us to change the values)
