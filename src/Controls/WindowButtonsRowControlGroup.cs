@@ -107,41 +107,30 @@ namespace MD_CD_PST_Rename.Controls
             // Visible and enabled flags default to true, so every button shows and is active
             // unless a binding sets it false.
             WindowButtonsRowControlGroup.ApplyVisibleProperty = DependencyProperty.Register("ApplyVisible",
-                typeof(bool), typeof(WindowButtonsRowControlGroup), (PropertyMetadata)new
-                PropertyMetadata((object)true));
+                typeof(bool), typeof(WindowButtonsRowControlGroup), new PropertyMetadata(true));
             WindowButtonsRowControlGroup.ApplyEnabledProperty = DependencyProperty.Register("ApplyEnabled",
-                typeof(bool), typeof(WindowButtonsRowControlGroup), (PropertyMetadata)new
-                PropertyMetadata((object)true));
+                typeof(bool), typeof(WindowButtonsRowControlGroup), new PropertyMetadata(true));
             // Commands default to null, so a button does nothing until a command is bound.
             WindowButtonsRowControlGroup.ApplyCommandProperty = DependencyProperty.Register("ApplyCommand",
-                typeof(ICommand), typeof(WindowButtonsRowControlGroup), (PropertyMetadata)new
-                PropertyMetadata((PropertyChangedCallback)null));
+                typeof(ICommand), typeof(WindowButtonsRowControlGroup), new PropertyMetadata((PropertyChangedCallback)null));
             WindowButtonsRowControlGroup.CancelVisibleProperty = DependencyProperty.Register("CancelVisible",
-                typeof(bool), typeof(WindowButtonsRowControlGroup), (PropertyMetadata)new
-                PropertyMetadata((object)true));
+                typeof(bool), typeof(WindowButtonsRowControlGroup), new PropertyMetadata(true));
             WindowButtonsRowControlGroup.CancelCommandProperty = DependencyProperty.Register("CancelCommand",
-                typeof(ICommand), typeof(WindowButtonsRowControlGroup), (PropertyMetadata)new
-                PropertyMetadata((PropertyChangedCallback)null));
+                typeof(ICommand), typeof(WindowButtonsRowControlGroup), new PropertyMetadata((PropertyChangedCallback)null));
             WindowButtonsRowControlGroup.HelpCommandProperty = DependencyProperty.Register("HelpCommand",
-                typeof(ICommand), typeof(WindowButtonsRowControlGroup), (PropertyMetadata)new
-                PropertyMetadata((PropertyChangedCallback)null));
+                typeof(ICommand), typeof(WindowButtonsRowControlGroup), new PropertyMetadata((PropertyChangedCallback)null));
             WindowButtonsRowControlGroup.HelpVisibleProperty = DependencyProperty.Register("HelpVisible",
-                typeof(bool), typeof(WindowButtonsRowControlGroup), (PropertyMetadata)new
-                PropertyMetadata((object)true));
+                typeof(bool), typeof(WindowButtonsRowControlGroup), new PropertyMetadata(true));
             WindowButtonsRowControlGroup.OkCommandProperty = DependencyProperty.Register("OkCommand",
-                typeof(ICommand), typeof(WindowButtonsRowControlGroup), (PropertyMetadata)new
-                PropertyMetadata((PropertyChangedCallback)null));
+                typeof(ICommand), typeof(WindowButtonsRowControlGroup), new PropertyMetadata((PropertyChangedCallback)null));
             WindowButtonsRowControlGroup.OkEnabledProperty = DependencyProperty.Register("OkEnabled",
-                typeof(bool), typeof(WindowButtonsRowControlGroup), (PropertyMetadata)new
-                PropertyMetadata((object)true));
+                typeof(bool), typeof(WindowButtonsRowControlGroup), new PropertyMetadata(true));
             WindowButtonsRowControlGroup.OkVisibleProperty = DependencyProperty.Register("OkVisible", typeof(bool),
-                typeof(WindowButtonsRowControlGroup), (PropertyMetadata)new
-                PropertyMetadata((object)true));
+                typeof(WindowButtonsRowControlGroup), new PropertyMetadata(true));
             // Makes WPF look up a default style keyed by this type rather than UserControl's;
             // without it the template for this control is not applied.
-            DependencyProperty defaultStyleKeyProperty = FrameworkElement.DefaultStyleKeyProperty;
-            FrameworkPropertyMetadata metadata  = new FrameworkPropertyMetadata((object)typeof(WindowButtonsRowControlGroup));
-            defaultStyleKeyProperty.OverrideMetadata(typeof(WindowButtonsRowControlGroup), (PropertyMetadata)metadata);
+            FrameworkElement.DefaultStyleKeyProperty.OverrideMetadata(typeof(WindowButtonsRowControlGroup),
+                new FrameworkPropertyMetadata(typeof(WindowButtonsRowControlGroup)));
         }
     }
 }
