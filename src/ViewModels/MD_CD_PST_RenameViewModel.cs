@@ -91,7 +91,7 @@ namespace MD_CD_PST_Rename.ViewModels
                 {
                     this.SetProperty(ref this.selectedFolderName, value);
                     this.RaisePropertyChanged(nameof(this.SelectedFolderNameToolTip));
-                    this.EnableMachineButtons(true); // true
+                    this.EnableMachineButtons(true);
                     this.LoadMachineDefinitionFileComboBox( string.Empty );
                 }
             }
@@ -126,7 +126,7 @@ namespace MD_CD_PST_Rename.ViewModels
                 if (fileValidationService.IsValidVersion(fileName))
                 {
                     this.SetProperty(ref this.selectedFileName, value);
-                    this.EnableMachineButtons(true);  // true
+                    this.EnableMachineButtons(true);
                     this.LoadFileDataToForm(fileName);
                 }
                 else
@@ -621,7 +621,6 @@ namespace MD_CD_PST_Rename.ViewModels
             // For now, the "ActivePostProcessor" is the active PST that shows up
             // in MasterCAM settings.  The "PostProcessors" is a list of all PST files that are in the
             // virtual machine (MD)
-            machineCdPstFileData.MachCtrlDataPackage.CDs.Count();
             LeftPostProcessors.Clear();
             try
             {
@@ -790,12 +789,12 @@ namespace MD_CD_PST_Rename.ViewModels
 
             if (!activeFound && count > 0)
             {
-                string ccaption = Strings.ErrError;
+                string caption = Strings.ErrError;
                 string message = string.Format(Strings.ActivePst, activePostFile, this.machineCdPstFileData.MachCtrlDataPackage.ControlFile.File);
-                this.messageBoxService.Show(message, ccaption, MessageBoxButton.OK,
+                this.messageBoxService.Show(message, caption, MessageBoxButton.OK,
                     MessageBoxImage.Hand);
 
-                this.logReadWriteService.Write($"\n{ccaption}\n{message}", LogEntryType.Error);
+                this.logReadWriteService.Write($"\n{caption}\n{message}", LogEntryType.Error);
             }
 
             return activeFound;
@@ -862,8 +861,8 @@ namespace MD_CD_PST_Rename.ViewModels
 
             // Only right-hand entries with a non-empty UpdatedFile count as altered. Each one adds
             // its original post file to the backup list.
-            bool hasPinfileNameChanges = alteredEntities.Any();
-            if (hasPinfileNameChanges)
+            bool hasPostFileNameChanges = alteredEntities.Any();
+            if (hasPostFileNameChanges)
             {
                 foreach (var rItem in alteredEntities)
                 {
@@ -951,7 +950,7 @@ namespace MD_CD_PST_Rename.ViewModels
                 }  // new MachFile in Right-Hand box is valid.
             }  // new ControlFileName in Right-Hand box is valid
 
-            return hasPinfileNameChanges || hasControlFileNameChange || hasMachineFileNameChange;
+            return hasPostFileNameChanges || hasControlFileNameChange || hasMachineFileNameChange;
         }
 
         // Keep copies of all the important files.  We'll need them for reversions and also log the names
